@@ -1,0 +1,4 @@
+namespace LiveUpdate
+{
+    public enum CheckUpdateMethod { cumAuto, cumManual }
+}
