@@ -434,6 +434,14 @@ namespace LiveUpdate
 		}
 
 		/// <summary>
+		/// Restores the whole window by removing the clipping region of the folding frames.
+		/// </summary>
+		private void CalcBounds()
+		{
+			Win32NativeMethods.SetWindowRgn(handlref, new HandleRef(null, IntPtr.Zero), true);
+		}
+
+		/// <summary>
 		/// One animation frame: moves the corners, clips the window to the new shape, and ends the
 		/// animation on the last frame.
 		/// </summary>

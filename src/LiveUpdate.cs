@@ -17,7 +17,7 @@ namespace LiveUpdate
         // Fields
         internal static WUL.Configuration.IniConfig iniConfig = new WUL.Configuration.IniConfig(Path.Combine(Application.StartupPath, UpdateConsts.SLiveUpdateConfigFile));
         internal static IAsyncResult ar = null;
-        private static UpdateMainForm updateForm;
+        internal static UpdateMainForm updateForm;
 
         // Methods
         public static void CheckAppUpdate(Form owner, CheckUpdateMethod method, string productId, string email)

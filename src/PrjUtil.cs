@@ -253,7 +253,7 @@ namespace LiveUpdate
                 iTemp2 = arrySize;
             else iTemp2 = iTemp;
             value.Length = iTemp2;
-            for (iTemp3 = 0; iTemp3 <= arrySize - 2; iTemp3++)
+            for (iTemp3 = 0; iTemp3 <= iTemp2 - 1; iTemp3++)
             {
                 value[iTemp3] = Chr(Convert.ToByte(Ord(tempArry[iTemp3]) ^ Ord(key[iTemp3 % keyLen]) ^ Ord(tempArry[arrySize - 1])));
             }
@@ -266,14 +266,14 @@ namespace LiveUpdate
 
         public static string GetAppCodeKey()
         {
-            return iniConfig.ReadValue("System", "CodeKey2", null);
+            return LiveUpdate.iniConfig.ReadValue("System", "CodeKey2", null);
         }
 
         public static string ReadSystemEncryptStr(string sectionName, string identName)
         {
             string key = GetAppCodeKey();
             if(key != null)
-                return PrjUtil.DecryStr(iniConfig.ReadValue(sectionName, identName, string.Empty), key);
+                return PrjUtil.DecryStr(LiveUpdate.iniConfig.ReadValue(sectionName, identName, string.Empty), key);
             else
                 return string.Empty;
         }

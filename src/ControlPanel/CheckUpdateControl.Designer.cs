@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using LiveUpdate.Properties;
 using WUL.Forms;
 using WUL.Localization;
-using WUL.Utils;
 
 namespace LiveUpdate.ControlPanel
 {
