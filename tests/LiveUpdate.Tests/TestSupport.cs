@@ -40,7 +40,7 @@ namespace LiveUpdate.Tests
             Directory.Delete(Dir, true);
         }
 
-        private static Form[] CopyOpenForms()
+        internal static Form[] CopyOpenForms()
         {
             List<Form> forms = new List<Form>();
             foreach (Form form in Application.OpenForms)
@@ -55,20 +55,25 @@ namespace LiveUpdate.Tests
         /// </summary>
         protected void AnswerMessageBoxes(DialogResult answer)
         {
-            messageBoxTimer.Interval = 100;
-            messageBoxTimer.Tick += delegate
+            AnswerMessageBoxes(messageBoxTimer, answer, MessageBoxTexts);
+        }
+
+        internal static void AnswerMessageBoxes(Timer timer, DialogResult answer, List<string> texts)
+        {
+            timer.Interval = 100;
+            timer.Tick += delegate
             {
                 foreach (Form form in CopyOpenForms())
                 {
                     FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                     if (text != null && form.Visible)
                     {
-                        MessageBoxTexts.Add((string)text.GetValue(form));
+                        texts.Add((string)text.GetValue(form));
                         form.DialogResult = answer;
                     }
                 }
             };
-            messageBoxTimer.Start();
+            timer.Start();
         }
 
         /// <summary>
@@ -85,7 +90,7 @@ namespace LiveUpdate.Tests
             }
         }
 
-        protected static T Field<T>(object owner, string name)
+        internal static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
         }

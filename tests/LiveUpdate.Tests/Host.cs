@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using LiveUpdate.ControlPanel;
+
+namespace LiveUpdate.Tests
+{
+    /// <summary>
+    /// A host application for the tests that need one started from the folder that holds
+    /// LiveUpdate.exe and iMate.ini: "outproc PRODUCT EMAIL" asks for an automatic out-of-process
+    /// check; "setup" checks, clicks Setup on What's New and answers OK to the restart question.
+    /// </summary>
+    public static class Host
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            if (args[0] == "outproc")
+            {
+                LiveUpdate.OutprocCheckAppUpdate(CheckUpdateMethod.cumAuto, args[1], args[2]);
+                return;
+            }
+            LiveUpdate.CheckAppUpdate(null, CheckUpdateMethod.cumManual, "1", "host@example.com");
+            WhatNewControl panel = TestSupport.Field<WhatNewControl>(LiveUpdate.updateForm, "WhatNewPanel");
+            Timer timer = new Timer();
+            TestSupport.AnswerMessageBoxes(timer, DialogResult.OK, new List<string>());
+            timer.Tick += delegate
+            {
+                if (LiveUpdate.updateForm.UpdateStep == UpdateUtils.UpdateStep.usWhatsNew)
+                {
+                    panel.btnSetUp.PerformClick();
+                }
+            };
+            Application.Run();
+        }
+    }
+}
