@@ -578,11 +578,20 @@ namespace LiveUpdate
 			HandleRef hdc = new HandleRef(null, g.GetHdc());
 			// 0xcc0020 is the SRCCOPY raster operation: copies the form's screen pixels, then each
 			// child's on top at its own position.
-			Win32NativeMethods.BitBlt(hdc, 0, 0, this.Width, this.Height, new HandleRef(null, this.CreateGraphics().GetHdc()), 0, 0, 0xcc0020);
+			// Each source device context is released after its copy.
+			using (Graphics src = this.CreateGraphics())
+			{
+				Win32NativeMethods.BitBlt(hdc, 0, 0, this.Width, this.Height, new HandleRef(null, src.GetHdc()), 0, 0, 0xcc0020);
+				src.ReleaseHdc();
+			}
 			foreach (Control ctl in this.Controls)
 			{
 				ctl.Invalidate();
-				Win32NativeMethods.BitBlt(hdc, ctl.Bounds.X, ctl.Bounds.Y, ctl.Bounds.Width, ctl.Bounds.Height, new HandleRef(null, ctl.CreateGraphics().GetHdc()), 0, 0, 0xcc0020);
+				using (Graphics src = ctl.CreateGraphics())
+				{
+					Win32NativeMethods.BitBlt(hdc, ctl.Bounds.X, ctl.Bounds.Y, ctl.Bounds.Width, ctl.Bounds.Height, new HandleRef(null, src.GetHdc()), 0, 0, 0xcc0020);
+					src.ReleaseHdc();
+				}
 				//保存控件的Visible状态，以便重绘
 				if (!childControlState.ContainsKey(ctl))
 				{

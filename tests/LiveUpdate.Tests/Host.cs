@@ -8,7 +8,8 @@ namespace LiveUpdate.Tests
     /// <summary>
     /// A host application for the tests that need one started from the folder that holds
     /// LiveUpdate.exe and iMate.ini: "outproc PRODUCT EMAIL" asks for an automatic out-of-process
-    /// check; "setup" checks, clicks Setup on What's New and answers OK to the restart question.
+    /// check; "setup" checks, clicks Setup on What's New and answers OK to the restart question;
+    /// "show" shows the update window and collects the garbage.
     /// </summary>
     public static class Host
     {
@@ -18,6 +19,14 @@ namespace LiveUpdate.Tests
             if (args[0] == "outproc")
             {
                 LiveUpdate.OutprocCheckAppUpdate(CheckUpdateMethod.cumAuto, args[1], args[2]);
+                return;
+            }
+            if (args[0] == "show")
+            {
+                new UpdateMainForm().Show();
+                Application.DoEvents();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
                 return;
             }
             LiveUpdate.CheckAppUpdate(null, CheckUpdateMethod.cumManual, "1", "host@example.com");

@@ -86,6 +86,14 @@ namespace LiveUpdate.Tests
         }
 
         [Fact]
+        public void AShownUpdateWindowLeavesNoDeviceContextOpen()
+        {
+            // One left open made the Graphics finalizer end the application under Mono.
+            StartServer();
+            Assert.Equal(0, RunHost("show"));
+        }
+
+        [Fact]
         public void ManualCheckShowsWhatsNewForAnOlderVersionAndInformationForTheNewest()
         {
             StartServer(Older, "Setup.exe", Newer, "Setup.exe");
