@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LiveUpdate.ControlPanel;
+using WUL.Reg;
 
 namespace LiveUpdate.Tests
 {
     /// <summary>
     /// A host application for the tests that need one started from the folder that holds
     /// LiveUpdate.exe and iMate.ini: "outproc PRODUCT EMAIL" asks for an automatic out-of-process
-    /// check; "setup" checks, clicks Setup on What's New and answers OK to the restart question;
-    /// "show" shows the update window and collects the garbage.
+    /// check; "setup" checks, clicks Setup on What's New and answers OK to the restart question
+    /// ("setup registered": as a registered product); "show" shows the update window and collects
+    /// the garbage.
     /// </summary>
     public static class Host
     {
@@ -29,6 +31,7 @@ namespace LiveUpdate.Tests
                 GC.WaitForPendingFinalizers();
                 return;
             }
+            WSProductReg.Registered = Array.IndexOf(args, "registered") > 0;
             LiveUpdate.CheckAppUpdate(null, CheckUpdateMethod.cumManual, "1", "host@example.com");
             WhatNewControl panel = TestSupport.Field<WhatNewControl>(LiveUpdate.updateForm, "WhatNewPanel");
             Timer timer = new Timer();

@@ -128,15 +128,17 @@ namespace LiveUpdate.Tests
             Assert.Contains("Buy", new WebClient().DownloadString(form.liveUpdateMgr.UpdateResponse.BuyUrl));
         }
 
-        [Fact]
-        public void SetupDownloadsTheFileAndStartsItAfterTheRestartQuestion()
+        [Theory]
+        [InlineData("setup", "/SILENT /LiveUpdate /DIR=")]
+        [InlineData("setup registered", "/SILENT /LiveUpdate /RegCode host@example.com  /DIR=")]
+        public void SetupDownloadsTheFileAndStartsItAfterTheRestartQuestion(string hostArgs, string setupArgs)
         {
             StartServer(Newer, "Setup.exe");
             File.Copy(Path.Combine(OutputDir, "Setup.exe"), Path.Combine(Dir, "Setup.exe"));
             string log = Path.Combine(OutputDir, "Setup.log");
             File.Delete(log);
 
-            RunHost("setup");
+            RunHost(hostArgs);
 
             IniConfig hostIni = new IniConfig(Path.Combine(OutputDir, "iMate.ini"));
             string setupFile = Path.Combine(Path.GetTempPath(), "Setup.exe");
@@ -146,7 +148,7 @@ namespace LiveUpdate.Tests
             Assert.False(hostIni.ReadBool(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SAutoInstall, true));
             Assert.Equal(File.ReadAllBytes(Path.Combine(Dir, "Setup.exe")), File.ReadAllBytes(setupFile));
             WaitFor(() => File.Exists(log) && File.ReadAllText(log).EndsWith(Environment.NewLine));
-            Assert.Equal("/SILENT /LiveUpdate /DIR=" + OutputDir, File.ReadAllText(log).Trim());
+            Assert.Equal(setupArgs + OutputDir, File.ReadAllText(log).Trim());
             File.Delete(log);
             File.Delete(setupFile);
         }
