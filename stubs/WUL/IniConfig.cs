@@ -32,10 +32,9 @@ namespace WUL.Configuration
             }
             for (int i = start + 1; i < lines.Count && !IsSection(lines[i]); i++)
             {
-                int eq = lines[i].IndexOf('=');
-                if (eq > 0 && string.Equals(lines[i].Substring(0, eq).Trim(), ident, StringComparison.OrdinalIgnoreCase))
+                if (IsKey(lines[i], ident))
                 {
-                    return lines[i].Substring(eq + 1).Trim();
+                    return lines[i].Substring(lines[i].IndexOf('=') + 1).Trim();
                 }
             }
             return defaultValue;
@@ -56,8 +55,7 @@ namespace WUL.Configuration
                 int i = start + 1;
                 for (; i < lines.Count && !IsSection(lines[i]); i++)
                 {
-                    int eq = lines[i].IndexOf('=');
-                    if (eq > 0 && string.Equals(lines[i].Substring(0, eq).Trim(), ident, StringComparison.OrdinalIgnoreCase))
+                    if (IsKey(lines[i], ident))
                     {
                         lines[i] = line;
                         WriteLines(lines);
@@ -146,6 +144,12 @@ namespace WUL.Configuration
         {
             string text = line.Trim();
             return text.StartsWith("[") && text.EndsWith("]");
+        }
+
+        private static bool IsKey(string line, string ident)
+        {
+            int eq = line.IndexOf('=');
+            return eq > 0 && string.Equals(line.Substring(0, eq).Trim(), ident, StringComparison.OrdinalIgnoreCase);
         }
 
         private static int FindSection(List<string> lines, string section)
