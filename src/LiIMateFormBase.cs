@@ -19,7 +19,6 @@ namespace LiveUpdate
 		Bitmap effectImage;//特效图
 
 		System.Windows.Forms.Timer animateTime; //动画用计时器
-        System.Threading.Timer animateTimer; //动画用计时器
 
 		bool flash; //是否在进行动画
 		bool showWindow; //True窗体渐变显示，False窗体渐变关闭
@@ -35,6 +34,11 @@ namespace LiveUpdate
 			get { return owmer; }
 			set
 			{
+				if (owmer != null)
+				{
+					owmer.GotFocus -= new EventHandler(owmer_GotFocus);
+					owmer.Activated -= new EventHandler(owmer_Activated);
+				}
 				owmer = value;
 				if (owmer != null)
 				{
@@ -338,16 +342,10 @@ namespace LiveUpdate
 			// over the animated picture.
 			HideChildControl();
 			flash = true;
-			if (animateTimer == null)
-			{
-                // Runs AnimateProc on a thread-pool thread every Interval ms, starting after 3 ms;
-                // the same timer is reused for later animations.
-                animateTimer = new System.Threading.Timer(AnimateProc, null, 3, Interval);
-			}
-			else
-			{
-				animateTimer.Change(3, Interval);
-			}
+			// Runs AnimateProc on the UI thread every Interval ms; the same timer is reused for
+			// later animations.
+			animateTime.Interval = Interval;
+			animateTime.Start();
 		}
 
 		protected virtual void OnAnimateEnd(AnimateEventArgs e)
@@ -487,17 +485,23 @@ namespace LiveUpdate
 
                     if (path != null)
                     {
+                        // The window keeps the region handle; the path, the region and the Graphics
+                        // go after the call.
                         rgn = new Region(path);
-                        Win32NativeMethods.SetWindowRgn(handlref, new HandleRef(null, rgn.GetHrgn(CreateGraphics())), true);
+                        using (Graphics g = CreateGraphics())
+                        {
+                            Win32NativeMethods.SetWindowRgn(handlref, new HandleRef(null, rgn.GetHrgn(g)), true);
+                        }
+                        rgn.Dispose();
+                        path.Dispose();
                     }
                 }
             }
             if (playIndex >= playCount)
             {
                 flash = false;
-                // A due time of -1 stops the timer without disposing it, so Animate can restart it
-                // with Change.
-                animateTimer.Change(-1, Interval);
+                // The timer is stopped, not disposed, so Animate can start it again.
+                animateTime.Stop();
                 //动画结束
 
                 show = IsHandleCreated;
@@ -703,6 +707,16 @@ namespace LiveUpdate
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                // The owner's handlers, the animation timer and the snapshot go with the form.
+                OwnerForm = null;
+                animateTime.Dispose();
+                if (effectImage != null)
+                {
+                    effectImage.Dispose();
+                }
             }
             base.Dispose(disposing);
         }

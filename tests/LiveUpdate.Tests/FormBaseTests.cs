@@ -29,15 +29,23 @@ namespace LiveUpdate.Tests
             form.Show();
             List<bool> ends = new List<bool>();
             form.AnimateEnd += delegate(object sender, AnimateEventArgs e) { ends.Add(e.Show); };
+            // A frame that touched the window off the UI thread would throw, and never end.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                form.Animate(200, FlashStyle.ExtendCenter, true);
+                WaitFor(() => ends.Count == 1);
+                Assert.True(ends[0]);
+                Assert.False(form.IsDisposed);
 
-            form.Animate(200, FlashStyle.ExtendCenter, true);
-            WaitFor(() => ends.Count == 1);
-            Assert.True(ends[0]);
-            Assert.False(form.IsDisposed);
-
-            form.Animate(200, FlashStyle.CloseLeftRight);
-            WaitFor(() => form.IsDisposed);
-            Assert.Equal(new[] { true, false }, ends);
+                form.Animate(200, FlashStyle.CloseLeftRight);
+                WaitFor(() => form.IsDisposed);
+                Assert.Equal(new[] { true, false }, ends);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
         }
 
         [Fact]
