@@ -37,7 +37,7 @@ namespace LiveUpdate
 
         /// <summary>
         /// This creates a new UpdateMainForm on every call, even when no check is due. Only a due
-        /// check shows or uses the form.
+        /// check shows or uses the form; otherwise it is disposed at once.
         /// </summary>
         private static void CheckUpdate(Form owner, CheckUpdateMethod method, string productId, string version, string email)
         {
@@ -79,6 +79,10 @@ namespace LiveUpdate
                     }
                     updateForm.CheckUpdate(method, productId, version, email);
                 }
+                else
+                {
+                    updateForm.Dispose();
+                }
                 
             // The last-check time is recorded only when a check was started. A failure to write it
             // is ignored, so the check still counts.
@@ -108,9 +112,9 @@ namespace LiveUpdate
             if (method == CheckUpdateMethod.cumAuto)
             {
                 num = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SUpdatePeriod, 0);
-                // Here a missing last-check time defaults to now. The span is then zero, so no
-                // automatic check is due for now. This method never writes the last-check time.
-                time = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, DateTime.Now);
+                // A missing last-check time makes a check due, as in CheckUpdate. This method never
+                // writes the last-check time: LiveUpdate.exe does when it checks.
+                time = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, DateTime.MinValue);
                 TimeSpan span = (TimeSpan) (DateTime.Now - time);
                 flag = (num > 0) && (span.Days >= num);
             }

@@ -134,7 +134,7 @@ namespace LiveUpdate
                 saveDownLoadingPercent = ML.GetText("INF_DownloadingPercent", Resources.INF_DownloadingPercent);                
                 CheckPanel.lblProgressMsg.Text = saveDownLoadingText;
 
-                if (!checkFileEx || liveUpdateMgr.UpdateResponse.NewestVersion.CompareTo(LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, string.Empty)) > 0)
+                if (!checkFileEx || new Version(liveUpdateMgr.UpdateResponse.NewestVersion).CompareTo(new Version(LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, string.Empty))) > 0)
                     liveUpdateMgr.DownloadUpdateFile(new System.Net.DownloadProgressChangedEventHandler(OnDownloadProgressChanged),
                     new System.ComponentModel.AsyncCompletedEventHandler(OnDownloadFileComplete));
                 else
@@ -204,7 +204,7 @@ namespace LiveUpdate
             if (String.IsNullOrEmpty(LiveUpdate.iniConfig.FileName))
                 return;
             String saveVersion = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, "0.0.0.0");
-            if (saveVersion.CompareTo(version) > 0)
+            if (new Version(saveVersion).CompareTo(new Version(version)) > 0)
             {
                 string saveFile = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SSetupFile, string.Empty);
                 if (!string.IsNullOrEmpty(saveFile) && File.Exists(saveFile))
@@ -217,7 +217,7 @@ namespace LiveUpdate
                 newEmail = email;
                 this.InformationPanel.lblInformation.Text = ML.GetText("INF_UpdateConnectServer", "Checking new version.");
 			    object[] vParams = {productId, version, email};
-			    url = string.Format(url, productId, version, email);
+			    url = string.Format(url, productId, version, WebUtility.UrlEncode(email));
 			    liveUpdateMgr.CheckUpdate(url, new LiveUpdateMgr.LiveUpdateDoneHandler(OnGetUpdate));
 			}
             else

@@ -106,7 +106,7 @@ namespace LiveUpdate.Tests
             Assert.Equal(new[] { Newer }, form.liveUpdateMgr.UpdateResponse.VersionList);
             Assert.Contains("Notes of " + Newer, form.liveUpdateMgr.UpdateResponse.WhatsNewHtml);
             Assert.DoesNotContain("Notes of " + Older, form.liveUpdateMgr.UpdateResponse.WhatsNewHtml);
-            Assert.Contains("GET /update?product=1&version=" + Current + "&email=me@example.com", serverLog.ToString());
+            Assert.Contains("GET /update?product=1&version=" + Current + "&email=me%40example.com", serverLog.ToString());
             form.Close();
 
             StartServer(Older, "Setup.exe", Current.ToString(), "Setup.exe");
@@ -186,6 +186,14 @@ namespace LiveUpdate.Tests
             Assert.Equal(100, Field<CheckUpdateControl>(form, "CheckPanel").progressBar.Value);
             Assert.DoesNotContain("/files/", serverLog.ToString());
             Assert.True(form.IsDisposed);
+
+            // A release newer than the download is fetched, though its minor number has more digits.
+            StartServer(new Version(Current.Major + 1, 10, 0, 0).ToString(), "Missing.exe");
+            Ini.WriteValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SVersion, new Version(Current.Major + 1, 9, 0, 0).ToString());
+            form = ManualCheck();
+            Field<WhatNewControl>(form, "WhatNewPanel").btnSetUp.PerformClick();
+            WaitFor(() => form.IsDisposed);
+            Assert.Contains("GET /files/Missing.exe", serverLog.ToString());
         }
 
         [Fact]
@@ -194,16 +202,24 @@ namespace LiveUpdate.Tests
             StartServer(Older, "Setup.exe");
             LiveUpdate.SetUpdatePeriod(1);
             DateTime lastCheck = DateTime.Today.AddDays(-2);
-            Ini.WriteDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, lastCheck);
 
-            RunHost("outproc 7 host@example.com");
+            // A check is due with no last-check time, as on a fresh install, and with an old one.
+            foreach (bool stored in new[] { false, true })
+            {
+                if (stored)
+                {
+                    Ini.WriteDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, lastCheck);
+                }
+                RunHost("outproc 7 host@example.com");
 
-            IniConfig hostIni = new IniConfig(Path.Combine(OutputDir, "iMate.ini"));
-            Assert.Equal("7", hostIni.ReadValue(UpdateConsts.SSystemSec, UpdateConsts.SProductId, null));
-            Assert.Equal("host@example.com", hostIni.ReadValue(UpdateConsts.SSystemSec, UpdateConsts.SEmail, null));
-            // LiveUpdate.exe asks with its own version and the settings that the host wrote.
-            WaitFor(() => serverLog.ToString().Contains("GET /update?product=7&version=1.0.0.0&email=host@example.com"));
-            Assert.NotEqual(lastCheck, hostIni.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, lastCheck));
+                IniConfig hostIni = new IniConfig(Path.Combine(OutputDir, "iMate.ini"));
+                Assert.Equal("7", hostIni.ReadValue(UpdateConsts.SSystemSec, UpdateConsts.SProductId, null));
+                Assert.Equal("host@example.com", hostIni.ReadValue(UpdateConsts.SSystemSec, UpdateConsts.SEmail, null));
+                // LiveUpdate.exe asks with its own version and the settings that the host wrote.
+                WaitFor(() => serverLog.ToString().Contains("GET /update?product=7&version=1.0.0.0&email=host%40example.com"));
+                Assert.NotEqual(lastCheck, hostIni.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, lastCheck));
+                serverLog.GetStringBuilder().Clear();
+            }
         }
     }
 }
