@@ -48,16 +48,7 @@ namespace WUL.Forms
             {
                 return 0;
             }
-            Region region = hRgn.Handle == IntPtr.Zero ? null : Region.FromHrgn(hRgn.Handle);
-            MethodInvoker set = delegate { control.Region = region; };
-            if (control.InvokeRequired)
-            {
-                control.Invoke(set);
-            }
-            else
-            {
-                set();
-            }
+            control.Region = hRgn.Handle == IntPtr.Zero ? null : Region.FromHrgn(hRgn.Handle);
             return 1;
         }
 
@@ -68,8 +59,7 @@ namespace WUL.Forms
             {
                 return IntPtr.Zero;
             }
-            Func<IntPtr> send = delegate { return Dispatch(control, msg, wParam, lParam); };
-            return control.InvokeRequired ? (IntPtr)control.Invoke(send) : send();
+            return Dispatch(control, msg, wParam, lParam);
         }
 
         public static bool PostMessage(HandleRef hWnd, int msg, int wParam, int lParam)
