@@ -31,19 +31,19 @@ namespace LiveUpdate
 		/// </summary>
 		public Form OwnerForm
 		{
-			get { return owmer; }
+			get { return owner; }
 			set
 			{
-				if (owmer != null)
+				if (owner != null)
 				{
-					owmer.GotFocus -= new EventHandler(owmer_GotFocus);
-					owmer.Activated -= new EventHandler(owmer_Activated);
+					owner.GotFocus -= new EventHandler(owner_GotFocus);
+					owner.Activated -= new EventHandler(owner_Activated);
 				}
-				owmer = value;
-				if (owmer != null)
+				owner = value;
+				if (owner != null)
 				{
-					owmer.GotFocus += new EventHandler(owmer_GotFocus);
-					owmer.Activated += new EventHandler(owmer_Activated); 
+					owner.GotFocus += new EventHandler(owner_GotFocus);
+					owner.Activated += new EventHandler(owner_Activated); 
 				}
 			}
 		}
@@ -53,7 +53,7 @@ namespace LiveUpdate
 		Point rightBottom;
 		Point leftBottom;
 
-		HandleRef handlref;
+		HandleRef handleRef;
 		Region rgn;
 
 		int playTime;
@@ -67,7 +67,7 @@ namespace LiveUpdate
 		double vStep; //垂直大小变化
 
 		int Interval = 40; //动画重绘时间间隔
-		Form owmer;
+		Form owner;
 
 		public LiIMateFormBase()
 		{
@@ -81,7 +81,7 @@ namespace LiveUpdate
 			InitPoint();
 
 			childControlState = new Dictionary<Control, bool>();
-			handlref = new HandleRef(null, this.Handle);
+			handleRef = new HandleRef(null, this.Handle);
 		}
 
 		Rectangle tempBounds;
@@ -120,7 +120,7 @@ namespace LiveUpdate
 									hwnd = Win32NativeMethods.GetActiveWindow();
 								}
 
-								Point cneter = new Point(0, 0);
+								Point center = new Point(0, 0);
 
 
 								if (hwnd == IntPtr.Zero)
@@ -129,8 +129,8 @@ namespace LiveUpdate
 									// With no owner and no active window, centre on the working
 									// area, e.g. a 1920x1040 area and a 394x364 form give (763,
 									// 338).
-									cneter.Offset(SystemInformation.WorkingArea.Width / 2, SystemInformation.WorkingArea.Height / 2);
-									cneter.Offset(-this.Width / 2, -this.Height / 2); ;
+									center.Offset(SystemInformation.WorkingArea.Width / 2, SystemInformation.WorkingArea.Height / 2);
+									center.Offset(-this.Width / 2, -this.Height / 2);
 								}
 								else
 								{
@@ -145,12 +145,12 @@ namespace LiveUpdate
 									{
 										Win32NativeMethods.GetWindowRect(new HandleRef(null, hwnd), ref windowBounds);
 									}
-									cneter = new Point(windowBounds.X, windowBounds.Y);
-									cneter.Offset(windowBounds.Width / 2, windowBounds.Height / 2);
-									cneter.Offset(-this.Width / 2, -this.Height / 2);
+									center = new Point(windowBounds.X, windowBounds.Y);
+									center.Offset(windowBounds.Width / 2, windowBounds.Height / 2);
+									center.Offset(-this.Width / 2, -this.Height / 2);
 								}
-								OffsetPosttion(ref cneter);
-								this.Location = cneter;
+								OffsetPosition(ref center);
+								this.Location = center;
 
 								WinApi.AnimateWindow(this.Handle, 200, 16);
 							}
@@ -197,7 +197,7 @@ namespace LiveUpdate
 		/// Keeps the point on the primary screen and above the taskbar height, moving it only when
 		/// the form would overlap an edge.
 		/// </summary>
-		private void OffsetPosttion(ref Point pt)
+		private void OffsetPosition(ref Point pt)
 		{
 			if (pt.X < 0)
 			{
@@ -315,7 +315,7 @@ namespace LiveUpdate
 					rightTop.X = this.ClientRectangle.Width - (int)(hStep * playCount);
 					rightBottom.X = this.ClientRectangle.Width - (int)(hStep * playCount);
 					leftBottom.X = (int)(hStep * playCount);
-					leftBottom.Y = this.ClientRectangle.Height - (int)(vStep * playCount); ;
+					leftBottom.Y = this.ClientRectangle.Height - (int)(vStep * playCount);
 
 					showOverturn = true;
 					Opacity = 0;
@@ -369,8 +369,7 @@ namespace LiveUpdate
 				// Draws the snapshot into the parallelogram given by three corners; the fourth
 				// corner follows from them.
 				angle += angleStep;
-				Bitmap bmp = effectImage;
-				g.DrawImage(bmp, new Point[] { leftTop, rightTop, leftBottom });
+				g.DrawImage(effectImage, new Point[] { leftTop, rightTop, leftBottom });
 
 				// Children are hidden again after the first tick, since restoring the region may
 				// have shown them.
@@ -407,7 +406,7 @@ namespace LiveUpdate
 						int top = (int)(x * offset);
 						double hScale = height / (height - top * 2.0);
 						int offHeight = (height - top * 2);
-						int count = offHeight - top; ;
+						int count = offHeight - top;
 						for (int y = 0; y < count; y++)
 						{
 							nImg.SetPixel(x, y + top, srcImage.GetPixel((int)(x * wScale), (int)(y * hScale)));
@@ -436,7 +435,7 @@ namespace LiveUpdate
 		/// </summary>
 		private void CalcBounds()
 		{
-			Win32NativeMethods.SetWindowRgn(handlref, new HandleRef(null, IntPtr.Zero), true);
+			Win32NativeMethods.SetWindowRgn(handleRef, new HandleRef(null, IntPtr.Zero), true);
 		}
 
 		/// <summary>
@@ -490,7 +489,7 @@ namespace LiveUpdate
                         rgn = new Region(path);
                         using (Graphics g = CreateGraphics())
                         {
-                            Win32NativeMethods.SetWindowRgn(handlref, new HandleRef(null, rgn.GetHrgn(g)), true);
+                            Win32NativeMethods.SetWindowRgn(handleRef, new HandleRef(null, rgn.GetHrgn(g)), true);
                         }
                         rgn.Dispose();
                         path.Dispose();
@@ -673,7 +672,7 @@ namespace LiveUpdate
 		/// When the owner gets focus or activation, this form is restored and brought back to the
 		/// front.
 		/// </summary>
-		private void owmer_GotFocus(object sender, EventArgs e)
+		private void owner_GotFocus(object sender, EventArgs e)
 		{
 			if (WindowState != FormWindowState.Normal)
 			{
@@ -683,7 +682,7 @@ namespace LiveUpdate
 			
 		}
 
-		private void owmer_Activated(object sender, EventArgs e)
+		private void owner_Activated(object sender, EventArgs e)
 		{
 			if (WindowState != FormWindowState.Normal)
 			{

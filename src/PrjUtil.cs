@@ -266,7 +266,7 @@ namespace LiveUpdate
 
         public static string GetAppCodeKey()
         {
-            return LiveUpdate.iniConfig.ReadValue("System", "CodeKey2", null);
+            return LiveUpdate.iniConfig.ReadValue(UpdateConsts.StrSystemSec, UpdateConsts.StrCodeKey2Ident, null);
         }
 
         public static string ReadSystemEncryptStr(string sectionName, string identName)
@@ -281,8 +281,8 @@ namespace LiveUpdate
         //取exe/dll的编译版本
         public static string GetFileVersion(string fileName)
         {
-            FileVersionInfo vesionInfo = FileVersionInfo.GetVersionInfo(fileName);
-            string fileVerTmp = vesionInfo.FileVersion;
+            FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(fileName);
+            string fileVerTmp = versionInfo.FileVersion;
             string[] tmpc = fileVerTmp.Split('.');
             int[] tmp = new int[4];
 

@@ -138,11 +138,11 @@ namespace LiveUpdate
                     liveUpdateMgr.DownloadUpdateFile(new System.Net.DownloadProgressChangedEventHandler(OnDownloadProgressChanged),
                     new System.ComponentModel.AsyncCompletedEventHandler(OnDownloadFileComplete));
                 else
-                    VritualDownLoad();
+                    VirtualDownLoad();
             }
         }
 
-        private void VritualDownLoad()//充当下载更新档
+        private void VirtualDownLoad()//充当下载更新档
         {
             string fileName = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SSetupFile, string.Empty);
             FileInfo file = new FileInfo(fileName);
@@ -216,7 +216,6 @@ namespace LiveUpdate
 		    {
                 newEmail = email;
                 this.InformationPanel.lblInformation.Text = ML.GetText("INF_UpdateConnectServer", "Checking new version.");
-			    object[] vParams = {productId, version, email};
 			    url = string.Format(url, productId, version, WebUtility.UrlEncode(email));
 			    liveUpdateMgr.CheckUpdate(url, new LiveUpdateMgr.LiveUpdateDoneHandler(OnGetUpdate));
 			}
@@ -275,7 +274,6 @@ namespace LiveUpdate
 			                string email = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec, UpdateConsts.SEmail, "");
 			                string regKeyCode = LiveUpdate.iniConfig.ReadValue(UpdateConsts.SDownloadedUpdateSec,  UpdateConsts.SRegkeyCode,  "");
                             Win32NativeMethods.MoveFileEx(fileName, null, MOVEFILE_DELAY_UNTIL_REBOOT);
-					        HandleRef hDC = new HandleRef();
                             string args = null;
                             if (WSProductReg.Registered)
                                 args = string.Format("/SILENT /LiveUpdate /RegCode {0:s} {1:s} /DIR={2:s}", QuoteArg(email), QuoteArg(regKeyCode), QuoteArg(Application.StartupPath));
