@@ -14,12 +14,10 @@ namespace LiveUpdate
     /// </summary>
     public class LiveUpdate
     {
-        // Fields
         internal static WUL.Configuration.IniConfig iniConfig = new WUL.Configuration.IniConfig(Path.Combine(Application.StartupPath, UpdateConsts.SLiveUpdateConfigFile));
         internal static IAsyncResult ar = null;
         internal static UpdateMainForm updateForm;
 
-        // Methods
         public static void CheckAppUpdate(Form owner, CheckUpdateMethod method, string productId, string email)
         {
             // The version string is taken from the running executable's file version, not from a
@@ -42,28 +40,28 @@ namespace LiveUpdate
         private static void CheckUpdate(Form owner, CheckUpdateMethod method, string productId, string version, string email)
         {
            
-                bool flag = false;
+                bool checkDue = false;
                 if (method == CheckUpdateMethod.cumAuto)
                 {
-                    int num = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SUpdatePeriod, 0);
-                    DateTime time = new DateTime();
-                    // If parsing fails, TryParse sets time to DateTime.MinValue. That value then
-                    // becomes the default when no last-check time is stored.
-                    DateTime.TryParse("0", out time);
-                    time = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, time);
-                    TimeSpan span = (TimeSpan) (DateTime.Now - time);
+                    int updatePeriod = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SUpdatePeriod, 0);
+                    DateTime lastUpdateTime = new DateTime();
+                    // If parsing fails, TryParse sets lastUpdateTime to DateTime.MinValue. That
+                    // value then becomes the default when no last-check time is stored.
+                    DateTime.TryParse("0", out lastUpdateTime);
+                    lastUpdateTime = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, lastUpdateTime);
+                    TimeSpan span = DateTime.Now - lastUpdateTime;
                     // A period of zero or less turns off automatic checks. TimeSpan.Days counts
                     // whole days only, so 2 days 23 hours counts as 2.
-                    flag = (num > 0) && (span.Days >= num);
+                    checkDue = (updatePeriod > 0) && (span.Days >= updatePeriod);
                 }
                 else
                 {
-                    flag = true;
+                    checkDue = true;
                 }
                 updateForm = new UpdateMainForm();
                 updateForm.Owner = owner;
                 updateForm.StartPosition = FormStartPosition.WindowsDefaultLocation;
-                if (flag)
+                if (checkDue)
                 {
                     // A manual check shows and activates the form. An automatic check runs with
                     // the form hidden.
@@ -86,7 +84,7 @@ namespace LiveUpdate
                 
             // The last-check time is recorded only when a check was started. A failure to write it
             // is ignored, so the check still counts.
-            if (flag)
+            if (checkDue)
             {
                 try
                 {
@@ -105,36 +103,36 @@ namespace LiveUpdate
         /// </summary>
         public static void OutprocCheckAppUpdate(CheckUpdateMethod method, string productId, string email)
         {
-            int num;
-            DateTime time;
-            bool flag = false;
+            int updatePeriod;
+            DateTime lastUpdateTime;
+            bool checkDue = false;
 
             if (method == CheckUpdateMethod.cumAuto)
             {
-                num = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SUpdatePeriod, 0);
+                updatePeriod = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SUpdatePeriod, 0);
                 // A missing last-check time makes a check due, as in CheckUpdate. This method never
                 // writes the last-check time: LiveUpdate.exe does when it checks.
-                time = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, DateTime.MinValue);
-                TimeSpan span = (TimeSpan) (DateTime.Now - time);
-                flag = (num > 0) && (span.Days >= num);
+                lastUpdateTime = iniConfig.ReadDateTime(UpdateConsts.SSystemSec, UpdateConsts.SLastUpdateTime, DateTime.MinValue);
+                TimeSpan span = DateTime.Now - lastUpdateTime;
+                checkDue = (updatePeriod > 0) && (span.Days >= updatePeriod);
             }
             else
             {
-                flag = true;
+                checkDue = true;
             }
-            if (flag)
+            if (checkDue)
             {
                 // These values must be written before the updater starts, because the updater
                 // reads them from the shared file.
                 iniConfig.WriteValue(UpdateConsts.SSystemSec, UpdateConsts.SProductId, productId);
                 iniConfig.WriteValue(UpdateConsts.SSystemSec, UpdateConsts.SEmail, email);
-                string str2 = string.Empty;
+                string autoArg = string.Empty;
                 if (method == CheckUpdateMethod.cumAuto)
                 {
-                    str2 = "-auto";
+                    autoArg = "-auto";
                 }
                 // The argument is "-auto" for automatic checks and empty for manual ones.
-                string parameters = string.Format("{0:s}", str2);
+                string parameters = string.Format("{0:s}", autoArg);
                 string file = "LiveUpdate.exe";
                 Win32NativeMethods.ShellExecute(new HandleRef(), "open", Path.Combine(Application.StartupPath, file), parameters, Application.StartupPath, 1);
             }
@@ -173,8 +171,7 @@ namespace LiveUpdate
         public static int GetProductId()
         {
             // Returns 0 when the product id is missing or was never stored.
-            int num = iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SProductId, 0);
-            return num;
+            return iniConfig.ReadInt(UpdateConsts.SSystemSec, UpdateConsts.SProductId, 0);
         }
 
         public static string GetAppExeName()

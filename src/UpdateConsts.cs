@@ -7,7 +7,6 @@ namespace LiveUpdate
     /// </summary>
     public class UpdateConsts
     {
-        // Fields
         public static readonly string SAppExeName = "AppExeName";
         public static readonly string SAutoInstall = "AutoInstall";
         public static readonly string SDownloadedUpdateSec = "DownloadedUpdate";

@@ -12,7 +12,7 @@ using Xunit;
 namespace LiveUpdate.Tests
 {
     /// <summary>
-    /// The update jobs against the update-server stand-in, started here on a free port with this
+    /// The update flow against the update-server stand-in, started here on a free port with this
     /// test's own release data.
     /// </summary>
     public class UpdateFlowTests : TestSupport
